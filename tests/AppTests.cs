@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using namespaceapp.cloud;
+using namespaceapp.cloud.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The app as MainActivity joins it, on the stand-in Android host; the portal is out of reach
+// (the proxy setting points at a closed port).
+public class AppTests : IDisposable
+{
+    static readonly string Store = Path.Combine(Path.GetTempPath(), "namespaceapp.cloud.tests.forms");
+    static readonly int ClosedPort = FreePort();
+    readonly List<AlertArguments> alerts = new List<AlertArguments>();
+
+    public AppTests()
+    {
+        Environment.SetEnvironmentVariable("FORMS_PROPERTY_STORE", Store);
+        File.Delete(Store);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ClosedPort);
+        FormsAppCompatActivity.Changed += OnChanged;
+    }
+
+    public void Dispose() => FormsAppCompatActivity.Changed -= OnChanged;
+
+    void OnChanged(object shown)
+    {
+        if (shown is AlertArguments alert)
+        {
+            lock (alerts)
+                alerts.Add(alert);
+            alert.SetResult(false);
+        }
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    static void Until(Func<bool> condition)
+    {
+        for (var waited = 0; !condition(); waited += 50)
+        {
+            Assert.True(waited < 15000, "timed out");
+            Thread.Sleep(50);
+        }
+    }
+
+    static IEnumerable<Element> All(Element element) =>
+        new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
+
+    // Android's main thread has no context that an await returns to, unlike the test runner's.
+    static App Start(string language = "en")
+    {
+        SynchronizationContext.SetSynchronizationContext(null);
+        CultureInfo.CurrentUICulture = new CultureInfo(language);
+        Activity.Start(typeof(MainActivity));
+        return App.Current;
+    }
+
+    static void LogIn(string user, string password, bool remember)
+    {
+        var page = ((LoginModalPage)App.Current.MainPage).Children[0];
+        var entries = All(page).OfType<Entry>().ToArray();
+        entries[0].Text = user;
+        entries[1].Text = password;
+        All(page).OfType<Switch>().Single().IsToggled = remember;
+        All(page).OfType<Button>().Single().SendClicked();
+    }
+
+    AlertArguments Alert(string title, Func<string, bool> message)
+    {
+        AlertArguments alert = null;
+        Until(() => { lock (alerts) return (alert = alerts.FirstOrDefault(a => a.Title == title && message(a.Message))) != null; });
+        return alert;
+    }
+
+    [Fact]
+    public void StartFromLauncherShowsLoginOrRememberedPortalPage()
+    {
+        SynchronizationContext.SetSynchronizationContext(null);
+        var before = App.Current;
+        Activity.StartMainLauncher(typeof(MainActivity).Assembly);
+        Until(() => App.Current != before && App.Current.MainPage != null);
+        Assert.IsType<LoginPage>(Assert.IsType<LoginModalPage>(App.Current.MainPage).Children.Single());
+
+        before = App.Current;
+        before.Properties["IsLoggedIn"] = true;
+        before.SavePropertiesAsync().Wait();
+        Activity.StartMainLauncher(typeof(MainActivity).Assembly);
+        Until(() => App.Current != before && App.Current.MainPage != null);
+        Assert.IsType<Webpage1>(App.Current.MainPage);
+    }
+
+    [Fact]
+    public void LoginPageFollowsDeviceLanguage()
+    {
+        var page = ((LoginModalPage)Start("fr").MainPage).Children[0];
+        Assert.Equal("Se connecter", All(page).OfType<Button>().Single().Text);
+        Assert.Equal("nom d'utilisateur", All(page).OfType<Entry>().First().Placeholder);
+
+        page = ((LoginModalPage)Start("ja").MainPage).Children[0];
+        Assert.Equal("Login", All(page).OfType<Button>().Single().Text);
+        Assert.Contains(All(page).OfType<Label>(), label => label.Text == "Enter your email and password to access");
+    }
+
+    [Fact]
+    public void LoginWithEmptyFieldShowsValidationAlert()
+    {
+        var shown = Start().MainPage;
+        LogIn("mario", "", true);
+        var alert = Alert("Validation Error", message => message == "Username and Password are required");
+        Assert.Equal("Re-try", alert.Cancel);
+        Assert.Same(shown, App.Current.MainPage);
+        Assert.Empty(Start().Properties);
+    }
+
+    [Fact]
+    public void LoginSavesCredentialsOnlyWhenRemembered()
+    {
+        Start();
+        LogIn("mario", "rossi", true);
+        Assert.IsType<Webpage1>(App.Current.MainPage);
+        var app = Start();
+        Assert.IsType<Webpage1>(app.MainPage);
+        Assert.Equal(("mario", "rossi"), (app.UserName, app.Password));
+        Assert.Equal(true, app.Properties["IsLoggedIn"]);
+
+        File.Delete(Store);
+        Start();
+        LogIn("anna", "bianchi", false);
+        Assert.IsType<Webpage1>(App.Current.MainPage);
+        Assert.Equal("anna", App.Current.UserName);
+        app = Start();
+        Assert.IsType<LoginModalPage>(app.MainPage);
+        Assert.Empty(app.Properties);
+    }
+
+    [Fact]
+    public void LoginMessageSelectsLoginPage()
+    {
+        var carousel = (LoginModalPage)Start().MainPage;
+        carousel.SelectedItem = null;
+        MessagingCenter.Send(new ContentPage(), "Login");
+        Assert.Same(carousel.Children[0], carousel.SelectedItem);
+    }
+
+    [Fact]
+    public void HybridWebViewRendersAsNativeWebView()
+    {
+        var app = Start();
+        var hybrid = new HybridWebView { Uri = "http://cloud-portal.example:8080/Cloud/Home" };
+        object sender = null;
+        string url = null;
+        hybrid.Navigated = (s, e) => { sender = s; url = e.Url; };
+        app.MainPage = new ContentPage { Content = hybrid };
+
+        var renderer = Assert.IsType<HybridWebViewRenderer>(sender);
+        Assert.Equal(hybrid.Uri, url);
+        var native = renderer.Control;
+        Assert.True(native.Settings.JavaScriptEnabled);
+        Assert.False(native.Settings.SupportZoom());
+        Assert.Equal("iPhone", native.Settings.UserAgentString);
+        Assert.Equal(hybrid.Uri, native.Url);
+        Assert.IsType<HybridWebViewRenderer.MyWebViewClient>(native.WebViewClient);
+
+        renderer.SetElement(new HybridWebView { Uri = "http://cloud-portal.example:8080/Cloud/Other" });
+        Assert.Null(hybrid.Navigated);
+    }
+}
