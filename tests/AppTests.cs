@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -18,12 +19,14 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The app as MainActivity joins it, on the stand-in Android host; the portal is out of reach
-// (the proxy setting points at a closed port).
+// The app as MainActivity joins it, on the stand-in Android host; the portal is the stand-in
+// portal on a free loopback port, reached through the proxy setting.
 public class AppTests : IDisposable
 {
+    const string Home = "http://cloud-portal.example:8080/Cloud/Home?Username=mario&Locale=en";
     static readonly string Store = Path.Combine(Path.GetTempPath(), "namespaceapp.cloud.tests.forms");
     static readonly int ClosedPort = FreePort();
+    static readonly Lazy<int> PortalPort = new Lazy<int>(StartPortal);
     readonly List<AlertArguments> alerts = new List<AlertArguments>();
 
     public AppTests()
@@ -55,6 +58,17 @@ public class AppTests : IDisposable
         return port;
     }
 
+    static int StartPortal()
+    {
+        int port = FreePort();
+        var args = new[] { "--urls", "http://127.0.0.1:" + port };
+        Task.Run(() => Assembly.Load("CloudPortal").EntryPoint.Invoke(null, new object[] { args }));
+        Until(() => { try { new TcpClient("127.0.0.1", port).Dispose(); return true; } catch (SocketException) { return false; } });
+        return port;
+    }
+
+    static void UsePortal() => HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + PortalPort.Value);
+
     static void Until(Func<bool> condition)
     {
         for (var waited = 0; !condition(); waited += 50)
@@ -84,6 +98,15 @@ public class AppTests : IDisposable
         entries[1].Text = password;
         All(page).OfType<Switch>().Single().IsToggled = remember;
         All(page).OfType<Button>().Single().SendClicked();
+    }
+
+    static WebView ShownWebView(string url)
+    {
+        WebView webView = null;
+        Until(() => (webView = All(App.Current.MainPage).OfType<WebView>().FirstOrDefault()) != null
+            && webView.IsVisible && ((UrlWebViewSource)webView.Source).Url == url);
+        Assert.False(All(App.Current.MainPage).OfType<ActivityIndicator>().Single().IsVisible);
+        return webView;
     }
 
     AlertArguments Alert(string title, Func<string, bool> message)
@@ -152,6 +175,47 @@ public class AppTests : IDisposable
         app = Start();
         Assert.IsType<LoginModalPage>(app.MainPage);
         Assert.Empty(app.Properties);
+    }
+
+    [Fact]
+    public void PortalSignInOpensLocationOrLogsOutOnError()
+    {
+        UsePortal();
+        Start();
+        LogIn("mario", "rossi", false);
+        ShownWebView(Home);
+
+        Start();
+        LogIn("mario", "wrong", true);
+        Assert.Equal("Ok", Alert("Alert", message => message == "Error Email/Password").Cancel);
+        Until(() => App.Current.MainPage is LoginModalPage);
+        Assert.Equal(false, Start().Properties["IsLoggedIn"]);
+        Assert.Equal("", App.Current.UserName);
+    }
+
+    [Fact]
+    public void UnreachablePortalShowsExceptionMessage()
+    {
+        Start();
+        LogIn("mario", "rossi", false);
+        Alert("Alert", message => message.Contains("Connection refused") && message.Contains(ClosedPort.ToString()));
+    }
+
+    [Fact]
+    public void PortalLinksRefreshOrLogOut()
+    {
+        UsePortal();
+        Start();
+        LogIn("mario", "rossi", true);
+        var page = App.Current.MainPage;
+        FormsAppCompatActivity.Navigate(ShownWebView(Home), "http://cloud-portal.example:8080/Cloud/refresh_page");
+        Assert.NotSame(page, App.Current.MainPage);
+        var webView = ShownWebView(Home);
+
+        FormsAppCompatActivity.Navigate(webView, "http://cloud-portal.example:8080/Cloud/logout");
+        Assert.IsType<LoginModalPage>(App.Current.MainPage);
+        Assert.Equal(("", ""), (App.Current.UserName, App.Current.Password));
+        Assert.IsType<LoginModalPage>(Start().MainPage);
     }
 
     [Fact]
