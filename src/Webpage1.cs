@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using Xamarin.Forms;
@@ -108,10 +109,10 @@ namespace namespaceapp.cloud
 
         async void PostRequest(string url, string User, string Psw, string loc)
         {
-            var content = new StringContent(
-            "Username=" + User +
-            "&Password=" + Psw +
-            "&Locale=" + loc, Encoding.UTF8);
+            var content = new FormUrlEncodedContent(new Dictionary<string, string> {
+            { "Username", User },
+            { "Password", Psw },
+            { "Locale", loc } });
             try
             {
 

@@ -186,6 +186,10 @@ public class AppTests : IDisposable
         ShownWebView(Home);
 
         Start();
+        LogIn("luca", "verde & blu=1+1", false);
+        ShownWebView(Home.Replace("mario", "luca"));
+
+        Start();
         LogIn("mario", "wrong", true);
         Assert.Equal("Ok", Alert("Alert", message => message == "Error Email/Password").Cancel);
         Until(() => App.Current.MainPage is LoginModalPage);

@@ -1,7 +1,7 @@
 // Stand-in for the company's cloud portal, which can't be reached here. POST /Cloud/Login checks
-// the body as the app sends it ("Username=…&Password=…&Locale=…", not URL-encoded) against
-// users.txt ("user:password" lines) and redirects to the portal's Home on a match, else back to
-// its Login page with an Error; anything else is 404. One printed line a request.
+// the form that the app posts (Username, Password, Locale) against users.txt ("user:password"
+// lines) and redirects to the portal's Home on a match, else back to its Login page with an
+// Error; anything else is 404. One printed line a request.
 // Listens on 127.0.0.1:8080, or on what --urls names.
 using System;
 using System.IO;
@@ -20,11 +20,8 @@ app.Run(async context =>
     context.Response.StatusCode = 404;
     if (request.Method == "POST" && request.Path == "/Cloud/Login")
     {
-        var body = await new StreamReader(request.Body).ReadToEndAsync();
-        var fields = body.Split('&').Select(field => field.Split('=', 2)).ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : "");
-        fields.TryGetValue("Username", out var user);
-        fields.TryGetValue("Password", out var password);
-        fields.TryGetValue("Locale", out var locale);
+        var form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
+        string user = form["Username"], password = form["Password"], locale = form["Locale"];
         context.Response.StatusCode = 302;
         context.Response.Headers.Location = users.Contains(user + ":" + password)
             ? $"http://{request.Host}/Cloud/Home?Username={Uri.EscapeDataString(user)}&Locale={Uri.EscapeDataString(locale ?? "")}"
