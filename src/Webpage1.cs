@@ -61,9 +61,9 @@ namespace namespaceapp.cloud
                 Status.IsVisible = true;
             };
 
-            webView.Navigated += (sender, e) =>
+            webView.Navigated += async (sender, e) =>
             {
-                System.Threading.Tasks.Task.Delay(1000).Wait();
+                await System.Threading.Tasks.Task.Delay(1000);
 
                 Header.IsVisible = false;
                 Footer.IsVisible = false;

@@ -213,11 +213,12 @@ public class AppTests : IDisposable
         LogIn("mario", "rossi", true);
         var page = App.Current.MainPage;
         FormsAppCompatActivity.Navigate(ShownWebView(Home), "http://cloud-portal.example:8080/Cloud/refresh_page");
-        Assert.NotSame(page, App.Current.MainPage);
+        Assert.Same(page, App.Current.MainPage); // the web view's Navigated waits without blocking
+        Until(() => App.Current.MainPage != page);
         var webView = ShownWebView(Home);
 
         FormsAppCompatActivity.Navigate(webView, "http://cloud-portal.example:8080/Cloud/logout");
-        Assert.IsType<LoginModalPage>(App.Current.MainPage);
+        Until(() => App.Current.MainPage is LoginModalPage);
         Assert.Equal(("", ""), (App.Current.UserName, App.Current.Password));
         Assert.IsType<LoginModalPage>(Start().MainPage);
     }

@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform, which needs an Android SDK: Forms.Init does the
 // platform's part for the real Xamarin.Forms, and FormsAppCompatActivity shows the app: it follows
-// the shown pages, answers their alerts through Changed, loads their web views and gives each view
-// that has a registered renderer its renderer.
+// the shown pages and the views that turn visible, answers their alerts through Changed, loads their
+// web views and gives each view that has a registered renderer its renderer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -170,6 +170,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (element is Page page)
                     page.IsPlatformEnabled = true;
+                element.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(VisualElement.IsVisible) && ((VisualElement)sender).IsVisible)
+                        Changed?.Invoke(application.MainPage);
+                };
                 if (element is WebView webView && webView.Source is UrlWebViewSource source)
                     Task.Run(() => Navigate(webView, source.Url));
                 var renderer = Registrar.Registered.GetHandlerType(element.GetType());
