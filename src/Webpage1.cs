@@ -129,7 +129,7 @@ namespace namespaceapp.cloud
 
                     using (var response = await client.PostAsync(url, content))
                     {
-                        responseLocation = response.Headers.Location.ToString();
+                        responseLocation = (response.Headers.Location ?? throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase)).ToString();
 
                         using (HttpContent content0 = response.Content)
 
