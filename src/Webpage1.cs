@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using Xamarin.Forms;
 using System;
 using System.Threading.Tasks;
@@ -9,7 +8,7 @@ namespace namespaceapp.cloud
 {
     public class Webpage1 : ContentPage
     {
-        private static string responseHeader = string.Empty;
+        private static string responseBody = string.Empty;
         private static string responseLocation = string.Empty;
 
         private Color colore_loading = Color.Orange;
@@ -63,7 +62,7 @@ namespace namespaceapp.cloud
 
             webView.Navigated += async (sender, e) =>
             {
-                await System.Threading.Tasks.Task.Delay(1000);
+                await Task.Delay(1000);
 
                 Header.IsVisible = false;
                 Footer.IsVisible = false;
@@ -131,11 +130,10 @@ namespace namespaceapp.cloud
                     {
                         responseLocation = (response.Headers.Location ?? throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase)).ToString();
 
-                        using (HttpContent content0 = response.Content)
+                        using (HttpContent responseContent = response.Content)
 
                         {
-                            var result2 = await content0.ReadAsStringAsync();
-                            responseHeader = result2.ToString();
+                            responseBody = await responseContent.ReadAsStringAsync();
 
                             ///////INTERCETTO ERRORE LOGIN
                             string find = "Error";
