@@ -33,9 +33,7 @@ namespace namespaceapp.cloud.Droid
             }
             if (e.OldElement != null)
             {
-                var oldwebView = e.OldElement as HybridWebView;
-
-                oldwebView.Cleanup();
+                e.OldElement.Cleanup();
             }
             if (e.NewElement != null)
             {
