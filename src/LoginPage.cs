@@ -64,7 +64,7 @@ namespace namespaceapp.cloud
 
             Label inserimento_username = new Label
             {
-                Text = Configurazione_lingua.richiesta_email_password[(int)App.Current.Language],               
+                Text = Configurazione_lingua.richiesta_email_password[App.Current.Language],               
                 LineBreakMode = LineBreakMode.WordWrap,
                 FontSize = 20
             };
@@ -75,7 +75,7 @@ namespace namespaceapp.cloud
             username = new Entry
             {
                 Text = "",                
-                Placeholder = Configurazione_lingua.username[(int)App.Current.Language],                
+                Placeholder = Configurazione_lingua.username[App.Current.Language],                
                 PlaceholderColor = Color.LightGray,                
                 BackgroundColor = tratteggio
             };
@@ -85,7 +85,7 @@ namespace namespaceapp.cloud
 
             Label laburl = new Label
             {
-                Text = Configurazione_lingua.username[(int)App.Current.Language], 
+                Text = Configurazione_lingua.username[App.Current.Language], 
             };
 
             AbsoluteLayout.SetLayoutBounds(laburl, new Rectangle(0.5, 0.365, 0.9, 0.1));
@@ -94,7 +94,7 @@ namespace namespaceapp.cloud
             password = new Entry
             {
                 Text = "",
-                Placeholder = Configurazione_lingua.password[(int)App.Current.Language],
+                Placeholder = Configurazione_lingua.password[App.Current.Language],
                 PlaceholderColor = Color.LightGray,
                 IsPassword = true,
                 BackgroundColor = tratteggio
@@ -105,7 +105,7 @@ namespace namespaceapp.cloud
 
             Label ladpassword = new Label
             {
-                Text = Configurazione_lingua.password[(int)App.Current.Language], 
+                Text = Configurazione_lingua.password[App.Current.Language], 
             };
 
             AbsoluteLayout.SetLayoutBounds(ladpassword, new Rectangle(0.5, 0.57, 0.9, 0.1));
@@ -123,7 +123,7 @@ namespace namespaceapp.cloud
 
             Label ricordami_label = new Label
             {
-                Text = Configurazione_lingua.ricordami[(int)App.Current.Language],                
+                Text = Configurazione_lingua.ricordami[App.Current.Language],                
             };
 
             if (Device.RuntimePlatform == Device.iOS)
@@ -143,7 +143,7 @@ namespace namespaceapp.cloud
 
             var button = new Button
             {
-                Text = Configurazione_lingua.accedi[(int)App.Current.Language],
+                Text = Configurazione_lingua.accedi[App.Current.Language],
                 BackgroundColor = Color.Orange,
                 TextColor = Color.White
             };
@@ -155,7 +155,7 @@ namespace namespaceapp.cloud
                 // validate user here!
                 if (String.IsNullOrEmpty(username.Text) || String.IsNullOrEmpty(password.Text))
                 {
-                    DisplayAlert(Configurazione_lingua.validation_error[(int)App.Current.Language], Configurazione_lingua.username_password_required[(int)App.Current.Language], Configurazione_lingua.riprovare[(int)App.Current.Language]);
+                    DisplayAlert(Configurazione_lingua.validation_error[App.Current.Language], Configurazione_lingua.username_password_required[App.Current.Language], Configurazione_lingua.riprovare[App.Current.Language]);
                 }
                 else
                 {

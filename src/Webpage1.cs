@@ -141,7 +141,7 @@ namespace namespaceapp.cloud
 
                             if (result != -1)
                             {
-                                await DisplayAlert(Configurazione_lingua.alert[(int)App.Current.Language], Configurazione_lingua.errore_email_password[(int)App.Current.Language], Configurazione_lingua.ok[(int)App.Current.Language]);
+                                await DisplayAlert(Configurazione_lingua.alert[App.Current.Language], Configurazione_lingua.errore_email_password[App.Current.Language], Configurazione_lingua.ok[App.Current.Language]);
                                 App.Current.Logout();
                             }
                             else
@@ -154,7 +154,7 @@ namespace namespaceapp.cloud
             }
             catch (Exception ex)
             {
-                await DisplayAlert(Configurazione_lingua.alert[(int)App.Current.Language], ex.Message, Configurazione_lingua.ok[(int)App.Current.Language]);
+                await DisplayAlert(Configurazione_lingua.alert[App.Current.Language], ex.Message, Configurazione_lingua.ok[App.Current.Language]);
             }
         }
 
