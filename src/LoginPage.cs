@@ -83,13 +83,13 @@ namespace namespaceapp.cloud
             AbsoluteLayout.SetLayoutBounds(username, new Rectangle(0.5, 0.4, 0.9, 0.08));
             AbsoluteLayout.SetLayoutFlags(username, AbsoluteLayoutFlags.All);
 
-            Label laburl = new Label
+            Label labusername = new Label
             {
                 Text = Configurazione_lingua.username[App.Current.Language], 
             };
 
-            AbsoluteLayout.SetLayoutBounds(laburl, new Rectangle(0.5, 0.365, 0.9, 0.1));
-            AbsoluteLayout.SetLayoutFlags(laburl, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(labusername, new Rectangle(0.5, 0.365, 0.9, 0.1));
+            AbsoluteLayout.SetLayoutFlags(labusername, AbsoluteLayoutFlags.All);
 
             password = new Entry
             {
@@ -103,13 +103,13 @@ namespace namespaceapp.cloud
             AbsoluteLayout.SetLayoutBounds(password, new Rectangle(0.5, 0.6, 0.9, 0.08));
             AbsoluteLayout.SetLayoutFlags(password, AbsoluteLayoutFlags.All);
 
-            Label ladpassword = new Label
+            Label labpassword = new Label
             {
                 Text = Configurazione_lingua.password[App.Current.Language], 
             };
 
-            AbsoluteLayout.SetLayoutBounds(ladpassword, new Rectangle(0.5, 0.57, 0.9, 0.1));
-            AbsoluteLayout.SetLayoutFlags(ladpassword, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(labpassword, new Rectangle(0.5, 0.57, 0.9, 0.1));
+            AbsoluteLayout.SetLayoutFlags(labpassword, AbsoluteLayoutFlags.All);
 
             // Setting Ricordami 
 
@@ -185,9 +185,9 @@ namespace namespaceapp.cloud
             layout.Children.Add(txtheader);
             layout.Children.Add(logo);
             layout.Children.Add(inserimento_username);
-            layout.Children.Add(laburl);
+            layout.Children.Add(labusername);
             layout.Children.Add(username);            
-            layout.Children.Add(ladpassword);
+            layout.Children.Add(labpassword);
             layout.Children.Add(password);
             layout.Children.Add(ricordami);
             layout.Children.Add(ricordami_label);
